@@ -785,7 +785,8 @@ namespace SharpF2.ModelView
         }
 
         void ExecuteClearFilesCommand() {
-            FileItems.Clear();
+            // Released like removed files, so that the same files can be opened again.
+            RemoveFiles(FileItems.ToList());
         }
 
         void ExecuteDropItemsCommand(DragEventArgs e) {

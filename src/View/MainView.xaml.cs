@@ -33,5 +33,27 @@ namespace SharpF2.View
         }
 
         #endregion Constructors
+
+        #region Methods (1)
+
+        /// <summary>
+        /// Hands files or text dropped on the window to the view model. A reorder inside a list
+        /// carries the dragged item, neither files nor text, and is left to that list.
+        /// </summary>
+        private void WindowDrop(object sender, DragEventArgs e)
+        {
+            if (!e.Data.GetDataPresent(DataFormats.FileDrop) && !e.Data.GetDataPresent(DataFormats.Text))
+            {
+                return;
+            }
+
+            var command = ((ModelView.MainViewViewModel)DataContext).DropItemsCommand;
+            if (command.CanExecute(e))
+            {
+                command.Execute(e);
+            }
+        }
+
+        #endregion Methods
     }
 }

@@ -34,5 +34,22 @@ namespace SharpF2.View
         }
 
         #endregion
+
+        #region ============================== EVENT HANDLERS =======================
+
+        /// <summary>
+        /// Hands a drop on the window, with its DragEventArgs, to the view model's DropItemsCommand.
+        /// </summary>
+        private void UndoManagerDialog_Drop(object sender, DragEventArgs e)
+        {
+            var viewModel = DataContext as UndoManagerDialogModelView;
+            if (viewModel == null)
+                return;
+
+            if (viewModel.DropItemsCommand.CanExecute(e))
+                viewModel.DropItemsCommand.Execute(e);
+        }
+
+        #endregion
     }
 }
