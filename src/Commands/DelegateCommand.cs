@@ -12,16 +12,11 @@ using System.Windows.Input;
 
 namespace SharpF2.Commands
 {
-    public class DelegateCommand : ICommand
+    /// <summary>
+    /// A command without a parameter: whatever parameter WPF passes is ignored.
+    /// </summary>
+    public class DelegateCommand : DelegateCommand<object>
     {
-        #region ============================== FIELDS ==========================
-
-        private readonly Func<bool> canExecuteMethod;
-        private readonly Action executeMethod;
-        private EventHandler canExecuteChanged;
-
-        #endregion
-
         #region ============================== CONSTRUCTORS ====================
 
         public DelegateCommand(Action executeMethod)
@@ -33,69 +28,19 @@ namespace SharpF2.Commands
         /// Without a can-execute function the command can always run.
         /// </summary>
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+            : base(parameter => executeMethod(),
+                   canExecuteMethod == null ? (Func<object, bool>)null : parameter => canExecuteMethod())
         {
             if (executeMethod == null)
                 throw new ArgumentNullException("executeMethod");
-
-            this.executeMethod = executeMethod;
-            this.canExecuteMethod = canExecuteMethod;
-        }
-
-        #endregion
-
-        #region ========================== EVENTS ========================
-
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-                CommandManager.RequerySuggested += value;
-                canExecuteChanged += value;
-            }
-            remove
-            {
-                CommandManager.RequerySuggested -= value;
-                canExecuteChanged -= value;
-            }
-        }
-
-        #endregion
-
-        #region ============================== METHODS =========================
-
-        public bool CanExecute()
-        {
-            return canExecuteMethod == null || canExecuteMethod();
-        }
-
-        public void Execute()
-        {
-            executeMethod();
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = canExecuteChanged;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
-
-        bool ICommand.CanExecute(object parameter)
-        {
-            return CanExecute();
-        }
-
-        void ICommand.Execute(object parameter)
-        {
-            Execute();
         }
 
         #endregion
     }
 
     /// <summary>
-    /// The same command with a typed parameter; a parameter of another type reaches the methods as
-    /// the default value, as null does.
+    /// A command with a typed parameter; a parameter of another type reaches the methods as the
+    /// default value, as null does.
     /// </summary>
     public class DelegateCommand<T> : ICommand
     {

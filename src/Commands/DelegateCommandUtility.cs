@@ -6,12 +6,6 @@ namespace SharpF2.Commands
 {
     public static class DelegateCommandUtility
     {
-        public static void RaiseCanExecuteChanged(DelegateCommand command)
-        {
-            if (command != null)
-                command.RaiseCanExecuteChanged();
-        }
-
         public static void RaiseCanExecuteChanged<T>(DelegateCommand<T> command)
         {
             if (command != null)
