@@ -31,8 +31,6 @@ namespace SharpF2.Commands
             : base(parameter => executeMethod(),
                    canExecuteMethod == null ? (Func<object, bool>)null : parameter => canExecuteMethod())
         {
-            if (executeMethod == null)
-                throw new ArgumentNullException("executeMethod");
         }
 
         #endregion
@@ -61,9 +59,6 @@ namespace SharpF2.Commands
 
         public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
-            if (executeMethod == null)
-                throw new ArgumentNullException("executeMethod");
-
             this.executeMethod = executeMethod;
             this.canExecuteMethod = canExecuteMethod;
         }
