@@ -46,9 +46,9 @@ namespace SharpF2.ModelView
 
         private bool selectedIdentifierNoChange;
 
-        private string selectedIdentifierPattern;
+        private string selectedIdentifierPattern = string.Empty;
 
-        private string selectedIdentifierReplacement;
+        private string selectedIdentifierReplacement = string.Empty;
 
         private bool selectedIdentifierUpperCase;
 
@@ -632,6 +632,7 @@ namespace SharpF2.ModelView
             OnPropertyChanged("SelectedIdentifiersIsAnInteger");
             OnPropertyChanged("SelectedIdentifiersIntegerLength");
             OnPropertyChanged("HasSelectedIdentifier");
+            UpdateFileItems();
         }
 
         private void ExecuteSetAsDefaultCommand()

@@ -1105,7 +1105,6 @@ namespace SharpF2.ModelView
             List<TextItem> localTextItems = TextItems.ToList();
             string localOutputPattern = OutputFilePatternText;
             int localStartIndex = startIndex;
-            int fails = 0;
             int conflics = 0;
 
             BackgroundWorker worker = new BackgroundWorker();
@@ -1115,8 +1114,6 @@ namespace SharpF2.ModelView
                 UpdateOutputFilenames(localFileItems, localOutputPattern, out conflics);
             };
             worker.RunWorkerCompleted += (o, e) => {
-                // This run never re-extracts file identifiers, so fails is always 0 here.
-                NbFileRegexFails = fails;
                 NbConflicts = conflics;
                 IsRenamable = (NbFileRegexFails == 0) && (NbTextRegexFails == 0) && (NbConflicts == 0) && (fileItems.Count > 0); ;
                 FileItems.OnInnerDataChanged();
@@ -1419,7 +1416,7 @@ namespace SharpF2.ModelView
             // The output pattern is split into literal text, "${name}" placeholders and runs of
             // '#', kept as separate elements in order. For "img_###_${a}" the pieces include
             // "img_", "###", "_" and "${a}". Each FileItem builds its name from these pieces.
-            string[] split = System.Text.RegularExpressions.Regex.Split(outputFilePatternText, @"(\${[a-zA-Z0-9]+})|(['#']+)", System.Text.RegularExpressions.RegexOptions.Compiled);
+            string[] split = System.Text.RegularExpressions.Regex.Split(outputFilePatternText, @"(\${[a-zA-Z0-9]+})|(#+)", System.Text.RegularExpressions.RegexOptions.Compiled);
             foreach (FileItem fileItem in fileItems) {
                 fileItem.UpdateOutputFileName(split);
             }
