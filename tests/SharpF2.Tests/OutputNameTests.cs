@@ -76,7 +76,7 @@ namespace SharpF2.Tests
                 var pattern = PatternGenerator.GetPattern(names, new string[0]);
                 var regex = new Regex(pattern.Key);
                 var identifiers = Array.ConvertAll(Array.FindAll(regex.GetGroupNames(), n => !char.IsDigit(n[0])), n => new IdentifierItem(n));
-                var pieces = Regex.Split(pattern.Value, @"(\${[a-zA-Z0-9]+})|(['#']+)");
+                var pieces = Regex.Split(pattern.Value, @"(\${[a-zA-Z0-9]+})|(#+)");
 
                 foreach (var name in names)
                 {
