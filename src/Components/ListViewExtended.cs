@@ -61,6 +61,7 @@ namespace SharpF2.Components
 
         private bool canInitiateDrag;
         private int indexToSelect;
+        private INotifyInnerDataChanged insource;
         private ItemType itemUnderDragCursor;
         private Point pointMouseDown;
 
@@ -105,6 +106,8 @@ namespace SharpF2.Components
 
                 ListViewItem item
                  = GetListViewItem(indexToSelect);
+                // No container, as while containers are generated, counts as no item.
+                if (item == null) return false;
                 Rect bounds = VisualTreeHelper.GetDescendantBounds(item);
                 // The press position, relative to the pressed item, decides how tall the threshold
                 // box may be.
@@ -362,12 +365,12 @@ namespace SharpF2.Components
             else
                 itemsSource.Insert(newIndex, data);
 
+            // The list has been reordered, so the drop reports a move.
+            e.Effects = DragDropEffects.Move;
+
             if (AfterDropCommand != null && AfterDropCommand.CanExecute(null))
             {
                 AfterDropCommand.Execute(null);
-                // Move is reported only after AfterDropCommand runs. Otherwise the effect stays
-                // None.
-                e.Effects = DragDropEffects.Move;
             }
         }
 
@@ -438,19 +441,28 @@ namespace SharpF2.Components
 
         private void ColumnWidthInitialize()
         {
-            // DependencyProperty change notification hooked from outside. The handler is never
-            // removed, so the control stays referenced by the descriptor.
-            TypeDescriptor.GetProperties(typeof(ListViewExtended<ItemType>))["ItemsSource"].
-                AddValueChanged(this, ItemsSourceChanged);
+            // DependencyProperty change notification hooked from outside. The descriptor holds the
+            // control while the handler is on, so it is taken off while the control is out of its
+            // window, and put back with the source of the moment when the control returns.
+            var itemsSourceDescriptor = TypeDescriptor.GetProperties(typeof(ListViewExtended<ItemType>))["ItemsSource"];
+            itemsSourceDescriptor.AddValueChanged(this, ItemsSourceChanged);
+            Unloaded += (s, e) => itemsSourceDescriptor.RemoveValueChanged(this, ItemsSourceChanged);
+            Loaded += (s, e) =>
+            {
+                itemsSourceDescriptor.RemoveValueChanged(this, ItemsSourceChanged);
+                itemsSourceDescriptor.AddValueChanged(this, ItemsSourceChanged);
+                ItemsSourceChanged(this, EventArgs.Empty);
+            };
         }
 
         private void ItemsSourceChanged(object sender, EventArgs e)
         {
-            INotifyInnerDataChanged insource = ItemsSource as INotifyInnerDataChanged;
+            // The previous source is released, so it no longer refreshes nor holds this control.
+            if (insource != null)
+                insource.InnerDataChanged -= ItemsSourceInnerDataChanged;
+            insource = ItemsSource as INotifyInnerDataChanged;
             if (insource != null)
             {
-                // The handler is added on every ItemsSource change and never removed from the
-                // previous source.
                 insource.InnerDataChanged += ItemsSourceInnerDataChanged;
             }
         }
@@ -478,13 +490,17 @@ namespace SharpF2.Components
                                             {
                                                 ListViewExtended<ItemType> thisControl = s as ListViewExtended<ItemType>;
                                                 if (thisControl == null) return;
+                                                // The replaced collection is unsubscribed, so its
+                                                // changes no longer reach the selection.
+                                                INotifyCollectionChanged oldCollection =
+                                                    e.OldValue as INotifyCollectionChanged;
+                                                if (oldCollection != null)
+                                                    oldCollection.CollectionChanged
+                                                        -= thisControl.OnSelectedItemsSourceChanged;
                                                 INotifyCollectionChanged notifyCollectionChanged =
                                                     e.NewValue as INotifyCollectionChanged;
                                                 if (notifyCollectionChanged != null)
                                                 {
-                                                    // The old collection is not unsubscribed, so a
-                                                    // replaced collection still pushes its changes into
-                                                    // the selection.
                                                     notifyCollectionChanged.CollectionChanged
                                                         += thisControl.OnSelectedItemsSourceChanged;
                                                 }

@@ -110,7 +110,7 @@ namespace SharpF2.ModelView
         /// </summary>
         public void UpdateOutputFileName(IEnumerable<string> outPatternStrings)
         {
-            var resultBuilder = new StringBuilder(outputFileName.Length*2);
+            var resultBuilder = new StringBuilder((outputFileName ?? string.Empty).Length*2);
             errorMessage = string.Empty;
             if (outPatternStrings == null)
             {
@@ -184,10 +184,9 @@ namespace SharpF2.ModelView
                     .Replace("*", string.Empty)
                     .Replace(":", string.Empty)
                     .Replace("|", string.Empty);
-            OutputFilePath = (InputDirectoryPath??string.Empty) + "\\" + outputFileName;
-            // Collapses the doubled separator produced when the directory already ends in a
-            // backslash, as a drive root does.
-            OutputFilePath = OutputFilePath.Replace("\\\\", "\\");
+            // A directory that already ends in a backslash, as a drive root does, gets no second
+            // one; a network path keeps its leading double backslash.
+            OutputFilePath = (InputDirectoryPath??string.Empty).TrimEnd('\\') + "\\" + outputFileName;
         }
 
     }

@@ -644,9 +644,9 @@ namespace SharpF2.ModelView
 
             var item = SelectedIdentifierItems[0];
             IdentifierItem.SetIdentifierItem(item);
-            // Keeps a copy with an empty IdentifierId so that later edits to the selected item do
-            // not move the baseline. The filter objects themselves are still shared with the item.
-            currentDefaultIdentifierItem = new IdentifierItem(item) { IdentifierId = string.Empty };
+            // Reloads the saved default, as at start, so that later edits to the selected item and
+            // its filters do not move the baseline.
+            currentDefaultIdentifierItem = IdentifierItem.GetIdentifierItem(string.Empty);
         }
 
         private void FilterPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -1150,11 +1150,12 @@ namespace SharpF2.ModelView
         }
 
         void UpdateItems<T>(string regexPattern, IEnumerable<T> items, IEnumerable<IdentifierItem> firstIdentifierItem, IEnumerable<IdentifierItem> secondIdentifierItem, Action<UpdateIdentifiersResult> onCompleted) where T : Item {
-            // The lists are copied on the UI thread so the worker walks a fixed sequence even if
-            // the bound collections change meanwhile. The FileItem and TextItem objects themselves
-            // are the same instances the grids show.
+            // The lists, items among them, are copied on the UI thread so the worker walks a fixed
+            // sequence even if the bound collections change meanwhile. The FileItem and TextItem
+            // objects themselves are the same instances the grids show.
             List<FileItem> localFileItems = FileItems.ToList();
             List<TextItem> localTextItems = TextItems.ToList();
+            items = items.ToList();
             string localOutputPattern = OutputFilePatternText;
             int localStartIndex = startIndex;
             BackgroundWorker worker = new BackgroundWorker();

@@ -76,7 +76,7 @@ public class UndoManagerDialogModelView : ViewModelBase
         foreach (UndoFileItem f in UndoFileItems)
           f.OutputFilePath = string.Empty;
 
-        // Join is lazy: matchedFileCount and the output paths change only when Last enumerates it
+        // Join is lazy: matchedFileCount and the output paths change only when Count enumerates it
         // below.
         IEnumerable<int> results = logFileItem.RenamedFiles.Join(UndoFileItems,
                                                                  o => o.InputFilePath,
@@ -88,9 +88,10 @@ public class UndoManagerDialogModelView : ViewModelBase
                                                                      return matchedFileCount;
                                                                    });
         
-        // The undo is enabled only when the match count equals the file count; if the log lists
-        // the same input path twice, one file is counted twice. Last throws when nothing matches.
-        AllFilesHasADestination = results.Last().Equals(UndoFileItems.Count);
+        // The undo is enabled only when every file got a destination; a file whose input path the
+        // log lists twice is matched twice, so the match count alone can't tell.
+        results.Count();
+        AllFilesHasADestination = UndoFileItems.All(f => !string.IsNullOrEmpty(f.OutputFilePath));
 
         OnPropertyChanged("UndoFileItems");
       }

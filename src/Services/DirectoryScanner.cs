@@ -23,13 +23,16 @@ namespace SharpF2.Services
         private readonly HashSet<String> directoryFiles;
         private readonly Dispatcher dispatcher;
         private readonly HashSet<String> observedFiles;
+        // Guards both sets, which the watcher thread changes while the UI thread reads them.
+        private readonly object setsLock = new object();
         private string folderPath;
+        private FileSystemWatcher watcher;
 
         private bool isStarted;
 
         public DirectoryScanner()
         {
-            directoryFiles = new HashSet<String>();
+            directoryFiles = new HashSet<String>(StringComparer.OrdinalIgnoreCase);
             observedFiles = new HashSet<String>();
             isStarted = false;
             // Taken once at construction, so the scanner must be built on the UI thread after the
@@ -56,29 +59,34 @@ namespace SharpF2.Services
             if (File.Exists(filePath)
                 && Path.GetDirectoryName(filePath).Equals(folderPath))
             {
-                observedFiles.Add(filePath);
+                lock (setsLock)
+                    observedFiles.Add(filePath);
             }
         }
 
         public Boolean ObserveFile(String filePath)
         {
-            return observedFiles.Contains(filePath);
+            lock (setsLock)
+                return observedFiles.Contains(filePath);
         }
 
         public Boolean RemoveFileToObservation(String filePath)
         {
-            observedFiles.Remove(filePath);
-            // Returns true once nothing is left under observation, so the caller can tell when the
-            // scanner has gone idle.
-            return observedFiles.Count == 0;
+            lock (setsLock)
+            {
+                observedFiles.Remove(filePath);
+                // Returns true once nothing is left under observation, so the caller can tell when
+                // the scanner has gone idle.
+                return observedFiles.Count == 0;
+            }
         }
 
         public Boolean Start(String filePath)
         {
-            // folderPath is overwritten even when the scanner has already started. Later
-            // AddFileToObservation checks then compare against this newest folder, not the watched
-            // one.
-            folderPath = Path.GetDirectoryName(filePath);
+            // folderPath stays the watched folder once the scanner has started, so later
+            // AddFileToObservation checks compare against it.
+            if (!isStarted)
+                folderPath = Path.GetDirectoryName(filePath);
 
             // A second call after a successful start does nothing and just returns true, so only
             // one watcher is ever created.
@@ -86,7 +94,7 @@ namespace SharpF2.Services
             {
                 observedFiles.Add(filePath);
 
-                var watcher =
+                watcher =
                     new FileSystemWatcher
                     {
                         Path = folderPath,
@@ -109,9 +117,12 @@ namespace SharpF2.Services
 
                 string[] filesPathList =
                     Directory.GetFiles(folderPath, "*.*", SearchOption.TopDirectoryOnly);
-                foreach (var path in filesPathList)
+                lock (setsLock)
                 {
-                    directoryFiles.Add(path);
+                    foreach (var path in filesPathList)
+                    {
+                        directoryFiles.Add(path);
+                    }
                 }
 
                 isStarted = true;
@@ -120,12 +131,20 @@ namespace SharpF2.Services
         }
 
         /// <summary>
+        /// Releases the watcher once the scanner is dropped.
+        /// </summary>
+        public void Stop()
+        {
+            watcher.Dispose();
+        }
+
+        /// <summary>
         /// Flags two kinds of clash: several items sharing one output path, and an output path that
         /// already exists as a folder file not itself being renamed.
         /// </summary>
         public void UpdateConflicts(ref IEnumerable<FileItem> fileItems)
         {
-            var outputFilePathDict = new Dictionary<String, FileItem>();
+            var outputFilePathDict = new Dictionary<String, FileItem>(StringComparer.OrdinalIgnoreCase);
             foreach (FileItem fileItem in fileItems)
             {
                 // Reset first, so the second loop only ever adds conflicts and never clears ones
@@ -146,11 +165,15 @@ namespace SharpF2.Services
 
             // Folder files minus observed files. A file being renamed frees its own name, so
             // targeting it is not a clash.
-            var setFileA = new HashSet<String>(directoryFiles);
-            // A\B
-            foreach (var fileItem in observedFiles)
+            HashSet<String> setFileA;
+            lock (setsLock)
             {
-                setFileA.Remove(fileItem);
+                setFileA = new HashSet<String>(directoryFiles, StringComparer.OrdinalIgnoreCase);
+                // A\B
+                foreach (var fileItem in observedFiles)
+                {
+                    setFileA.Remove(fileItem);
+                }
             }
 
             foreach (FileItem fileItem in fileItems)
@@ -184,14 +207,18 @@ namespace SharpF2.Services
             {
                 case WatcherChangeTypes.Created:
                     // Only the Created and Deleted branches notify subscribers.
-                    directoryFiles.Add(e.FullPath);
+                    lock (setsLock)
+                        directoryFiles.Add(e.FullPath);
                     OnDirectoryChangeEvent(e);
                     break;
                 case WatcherChangeTypes.Deleted:
-                    directoryFiles.Remove(e.FullPath);
-                    if (observedFiles.Contains(e.FullPath))
+                    lock (setsLock)
                     {
-                        observedFiles.Remove(e.FullPath);
+                        directoryFiles.Remove(e.FullPath);
+                        if (observedFiles.Contains(e.FullPath))
+                        {
+                            observedFiles.Remove(e.FullPath);
+                        }
                     }
                     OnDirectoryChangeEvent(e);
                     break;
@@ -218,12 +245,15 @@ namespace SharpF2.Services
                 case WatcherChangeTypes.Renamed:
                     // The old path is swapped for the new one in both sets. A renamed observed
                     // file stays observed under its new name.
-                    directoryFiles.Remove(e.OldFullPath);
-                    directoryFiles.Add(e.FullPath);
-                    if (observedFiles.Contains(e.OldFullPath))
+                    lock (setsLock)
                     {
-                        observedFiles.Remove(e.OldFullPath);
-                        observedFiles.Add(e.FullPath);
+                        directoryFiles.Remove(e.OldFullPath);
+                        directoryFiles.Add(e.FullPath);
+                        if (observedFiles.Contains(e.OldFullPath))
+                        {
+                            observedFiles.Remove(e.OldFullPath);
+                            observedFiles.Add(e.FullPath);
+                        }
                     }
                     // Subscribers are notified of every rename in the folder, not only of observed
                     // files.

@@ -29,8 +29,12 @@ namespace SharpF2.Services
         public bool AddFile(FileItem fileItem)
         {
             var added = true;
+            // An item whose file doesn't exist, such as a dropped folder, has no directory and is
+            // not added.
+            if (fileItem.InputDirectoryPath == null)
+                return false;
             // A directory seen for the first time gets a scanner, which is kept only if Start
-            // succeeds; otherwise nothing is stored and true is still returned.
+            // succeeds; otherwise nothing is stored and false is returned.
             if (directoryScanners.ContainsKey(fileItem.InputDirectoryPath) == false)
             {
                 var newDirectoryScanner = new DirectoryScanner();
@@ -39,6 +43,10 @@ namespace SharpF2.Services
                     directoryScanners.Add(fileItem.InputDirectoryPath, newDirectoryScanner);
                     newDirectoryScanner.DirectoryChangeEvent += DirectoryScanner_DirectoryChangeEvent;
                     newDirectoryScanner.ObservedFileRenamedEvent += DirectoryScanner_ObservedFileRenamedEvent;
+                }
+                else
+                {
+                    added = false;
                 }
             }
             else if (directoryScanners[fileItem.InputDirectoryPath].ObserveFile(fileItem.InputFilePath) == false)
@@ -57,12 +65,13 @@ namespace SharpF2.Services
             DirectoryScanner directoryScanner;
             if (directoryScanners.TryGetValue(fileItem.InputDirectoryPath, out directoryScanner) == false)
                 return;
-            // The scanner is dropped and unsubscribed only when its RemoveFileToObservation
-            // returns true.
+            // The scanner is dropped, unsubscribed and stopped only when its
+            // RemoveFileToObservation returns true.
             if (directoryScanner.RemoveFileToObservation(fileItem.InputFilePath) == false)
                 return;
             directoryScanner.DirectoryChangeEvent -= DirectoryScanner_DirectoryChangeEvent;
             directoryScanner.ObservedFileRenamedEvent -= DirectoryScanner_ObservedFileRenamedEvent;
+            directoryScanner.Stop();
             directoryScanners.Remove(fileItem.InputDirectoryPath);
         }
 

@@ -131,7 +131,7 @@ namespace SharpF2.Services
         private static ReadOnlyCollection<CultureInfo> GetAvailableCultures()
         {
             var result = new List<CultureInfo>();
-            var applicationPath = Environment.CurrentDirectory;
+            var applicationPath = AppDomain.CurrentDomain.BaseDirectory;
             var mainAssembly = GetAssembly();
             var defaultLanguage = CultureInfo.InvariantCulture;
             if (mainAssembly != null)

@@ -142,7 +142,7 @@ namespace SharpF2.Services
                     os.Write(bytes, 0, bytes.Length);
                     os.Flush();
                     os.Close();
-                    req.GetResponse();
+                    req.GetResponse().Close();
                 }
                 catch (Exception ex)
                 {
@@ -191,7 +191,7 @@ namespace SharpF2.Services
             using (var stream = new MemoryStream())
             {
                 serializer.WriteObject(stream, item);
-                string method = Encoding.Default.GetString(stream.ToArray());
+                string method = Encoding.UTF8.GetString(stream.ToArray());
                 sb.Append(method);
             }
 
@@ -232,7 +232,7 @@ namespace SharpF2.Services
                     result.Item = (ItemType)serializer.ReadObject(responseStream);
                 }
             }
-            catch (WebException ex)
+            catch (Exception ex) when (ex is WebException || ex is SerializationException)
             {
                 LoggingService.Instance.WriteToLog(ex.Message);
             }
@@ -252,7 +252,7 @@ namespace SharpF2.Services
             using (var stream = new MemoryStream())
             {
                 serializer.WriteObject(stream, item);
-                string method = Encoding.Default.GetString(stream.ToArray());
+                string method = Encoding.UTF8.GetString(stream.ToArray());
                 sb.Append(method);
             }
 
@@ -263,9 +263,11 @@ namespace SharpF2.Services
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(serviceURI.ToString());
-                WebResponse response = request.GetResponse();
-                var responseStream = response.GetResponseStream();
-                item = (ItemType)serializer.ReadObject(responseStream);
+                using (WebResponse response = request.GetResponse())
+                {
+                    var responseStream = response.GetResponseStream();
+                    item = (ItemType)serializer.ReadObject(responseStream);
+                }
             }
             catch (Exception e)
             {

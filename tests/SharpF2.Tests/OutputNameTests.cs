@@ -59,6 +59,11 @@ namespace SharpF2.Tests
             file.UpdateOutputFileName(new[] { "##", "<a|b>*", "\"x\"" });
             Assert.Equal("1234abx", file.OutputFileName);
 
+            // A cleared name is built again from the pieces.
+            file.OutputFileName = null;
+            file.UpdateOutputFileName(new[] { "##" });
+            Assert.Equal("1234", file.OutputFileName);
+
             Assert.True(file.UpdateIdentifiers(new Regex(@"^(?<n>\d+)\.txt$"), new[] { new IdentifierItem("n") }));
             Assert.Empty(file.IdentifiersValue);
         }

@@ -27,6 +27,9 @@ namespace SharpF2.Tests
             Assert.Equal(new[] { @"D:\sorted\a.jpg", @"C:\d.txt" }, undo.Select(u => u.InputFilePath).ToArray());
             Assert.Equal(new[] { @"C:\photos\" + marker + ".jpg", @"C:\c.txt" }, undo.Select(u => u.OutputFilePath).ToArray());
             Assert.Contains(LoggingService.Log, line => line.EndsWith("Access denied"));
+
+            // The log is closed once read.
+            File.Open(logFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
     }
 }

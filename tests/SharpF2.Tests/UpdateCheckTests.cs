@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -11,13 +12,19 @@ namespace SharpF2.Tests
 {
     public class UpdateCheckTests
     {
-        [Fact]
-        public void ReportsTheNewVersionThatTheServiceAnnounces()
+        private static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void ReportsTheNewVersionThatTheServiceAnnounces()
+        {
+            var port = FreePort();
 
             // The stand-in of stubs/UpdateServer, copied beside the tests; under Mono it runs through
             // mono.
@@ -45,6 +52,28 @@ namespace SharpF2.Tests
                     Assert.True(services.NewVersionAvailable);
                     Assert.Equal("99.1.2.3", services.OnlineVersion);
                     Assert.Equal("http://downloads.example/setup.exe", services.UpdateURI);
+
+                    // An answer other than JSON is logged like a failed request and changes nothing.
+                    var otherPort = FreePort();
+                    var listener = new HttpListener();
+                    listener.Prefixes.Add("http://+:" + otherPort + "/");
+                    listener.Start();
+                    WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + otherPort + "/");
+                    var answered = listener.BeginGetContext(result =>
+                    {
+                        var response = listener.EndGetContext(result).Response;
+                        var body = System.Text.Encoding.UTF8.GetBytes("<html>Service unavailable</html>");
+                        response.OutputStream.Write(body, 0, body.Length);
+                        response.Close();
+                    }, null);
+                    services.GetLatestVersion();
+                    Assert.True(answered.AsyncWaitHandle.WaitOne(20000));
+                    for (var i = 0; i < 100 && !LoggingService.Log.ToArray().Any(line => line.Contains("GetLastVersion")); i++)
+                        Thread.Sleep(100);
+                    listener.Close();
+
+                    Assert.Contains(LoggingService.Log.ToArray(), line => line.Contains("GetLastVersion"));
+                    Assert.Equal("99.1.2.3", services.OnlineVersion);
                 }
                 finally
                 {
