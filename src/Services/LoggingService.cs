@@ -78,11 +78,8 @@ namespace SharpF2.Services
 
         public void WriteToLog(string message)
         {
-            var logFile = logFilePath;
-            if (string.IsNullOrEmpty(logFilePath)==false)
-                logFile = logFilePath;
             // Opening the file happens outside the try, so an IO failure here reaches the caller.
-            var file = File.Exists(logFile) ? File.AppendText(logFile) : File.CreateText(logFile);
+            var file = File.Exists(logFilePath) ? File.AppendText(logFilePath) : File.CreateText(logFilePath);
             try
             {
                 var logText = DateTime.Now + "\t" + message;
