@@ -165,20 +165,19 @@ namespace SharpF2.Services
 
             // Folder files minus observed files. A file being renamed frees its own name, so
             // targeting it is not a clash.
-            HashSet<String> setFileA;
+            HashSet<String> unobservedFiles;
             lock (setsLock)
             {
-                setFileA = new HashSet<String>(directoryFiles, StringComparer.OrdinalIgnoreCase);
-                // A\B
-                foreach (var fileItem in observedFiles)
+                unobservedFiles = new HashSet<String>(directoryFiles, StringComparer.OrdinalIgnoreCase);
+                foreach (var observedFile in observedFiles)
                 {
-                    setFileA.Remove(fileItem);
+                    unobservedFiles.Remove(observedFile);
                 }
             }
 
             foreach (FileItem fileItem in fileItems)
             {
-                if (setFileA.Contains(fileItem.OutputFilePath))
+                if (unobservedFiles.Contains(fileItem.OutputFilePath))
                 {
                     fileItem.InConflict = true;
                 }
